@@ -1862,7 +1862,7 @@ namespace mobile.server {
         /// value is cast to the type registered for key. An unknown key writes nothing and raises
         /// no error.
         /// </summary>
-        protected internal override void Serialize(int key, object value, ProtoWriter dest) {
+        protected override void Serialize(int key, object value, ProtoWriter dest) {
             switch(key) {
             default:
                 break;
@@ -1963,7 +1963,7 @@ namespace mobile.server {
         /// An unknown key returns null. Message cases pass value through, so an existing instance
         /// is merged into, while null lets Read create a new one.
         /// </summary>
-        protected internal override object Deserialize(int key, object value, ProtoReader source) {
+        protected override object Deserialize(int key, object value, ProtoReader source) {
             switch(key) {
             default:
                 return null;
