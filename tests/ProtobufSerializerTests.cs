@@ -63,7 +63,12 @@ namespace mobile.server.Tests {
 
         [Fact]
         public void DefaultsStayOffTheWireAndOtherValuesGoOn() {
+            // Each message starts at the values its writer skips.
             Assert.Empty(Encode(new EntityMessage()));
+            Assert.Empty(Encode(new GlobalEntityMessage()));
+            Assert.Empty(Encode(new FilterObj()));
+            Assert.Empty(Encode(new RouteData()));
+            Assert.Empty(Encode(new ServiceInfo()));
             var changed = new EntityMessage { reliable = false, localid = 3 };
             var bytes = Encode(changed);
             Assert.Equal(new byte[] { 0x28, 0x00, 0x30, 0x03 },bytes);
