@@ -67,6 +67,7 @@ namespace mobile.server.Tests {
             Assert.Empty(Encode(new EntityMessage()));
             Assert.Empty(Encode(new GlobalEntityMessage()));
             Assert.Empty(Encode(new FilterObj()));
+            Assert.Empty(Encode(new Md5OrIndex()));
             Assert.Empty(Encode(new RouteData()));
             Assert.Empty(Encode(new ServiceInfo()));
             var changed = new EntityMessage { reliable = false, localid = 3 };
@@ -77,7 +78,6 @@ namespace mobile.server.Tests {
             Assert.Equal(3,decoded.localid);
 
             // Md5OrIndex.index is zigzag: -2 goes out as 3, in one byte.
-            Assert.Empty(Encode(new Md5OrIndex()));
             Assert.Equal(new byte[] { 0x10, 0x03 },Encode(new Md5OrIndex { index = -2 }));
             Assert.Equal(-2,Decode<Md5OrIndex>(new byte[] { 0x10, 0x03 }).index);
         }
