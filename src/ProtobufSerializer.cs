@@ -839,6 +839,7 @@ namespace mobile.server {
                     var idlist = obj.idlist;
                     if(idlist == null) {
                         idlist = new List<byte[]>();
+                        obj.idlist = idlist;
                     }
                     // FieldNumber is 3 here. TryReadFieldHeader only moves on when the next header
                     // is also field 3, and otherwise leaves it for the outer loop.

@@ -98,6 +98,11 @@ namespace mobile.server.Tests {
             var split = Decode<FilterRule>(new byte[] { 0x1A, 0x01, 0x0A, 0x08, 0x01, 0x1A, 0x01, 0x0B });
             Assert.Equal(new[] { new byte[] { 0x0A }, new byte[] { 0x0B } },split.idlist);
             Assert.Equal(FilterRule.RuleType.RULE_AllowExlude,split.type);
+
+            // A rule whose idlist is null gets a new list that holds the decoded ids.
+            var empty = new FilterRule { idlist = null };
+            Decode<FilterRule>(new byte[] { 0x1A, 0x01, 0x0C },empty);
+            Assert.Equal(new[] { new byte[] { 0x0C } },empty.idlist);
         }
 
         [Fact]
