@@ -86,7 +86,6 @@ namespace mobile.server {
 
         public RuleType type;
         public FilterObj filter;
-        // Read adds to this list and never assigns a new one, so it exists from the start.
         public List<byte[]> idlist = new List<byte[]>();
     }
 
