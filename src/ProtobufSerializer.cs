@@ -387,14 +387,13 @@ namespace mobile.server {
             while((field = reader.ReadFieldHeader()) > 0) {
                 if(field == 1) {
                     if(obj == null) ProtoReader.NoteObject(obj = new CustomMessage(),reader);
-                    var current = obj.route;
                     // StartSubItem limits reading to the nested message's length, so the inner
                     // Read loop stops at its end. EndSubItem with the same token returns to the
                     // outer message.
                     var token = ProtoReader.StartSubItem(reader);
                     // Passing the current route means a repeated field 1 merges into the same
                     // nested object instead of replacing it.
-                    var route = Read(current,reader);
+                    var route = Read(obj.route,reader);
                     ProtoReader.EndSubItem(token,reader);
                     // Read never returns null, so this check only guards the assignment.
                     if(route != null) obj.route = route;
@@ -485,9 +484,8 @@ namespace mobile.server {
                     if(obj == null) ProtoReader.NoteObject(obj = new EntityInfo(),reader);
                     // The existing type object is handed in, so a second field 2 merges into it
                     // rather than starting over.
-                    var current = obj.type;
                     var token = ProtoReader.StartSubItem(reader);
-                    var type = Read(current,reader);
+                    var type = Read(obj.type,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(type != null) obj.type = type;
                     continue;
@@ -542,9 +540,8 @@ namespace mobile.server {
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new EntityMailbox(),reader);
-                    var current = obj.serverinfo;
                     var token = ProtoReader.StartSubItem(reader);
-                    var serverinfo = Read(current,reader);
+                    var serverinfo = Read(obj.serverinfo,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(serverinfo != null) obj.serverinfo = serverinfo;
                     continue;
@@ -622,9 +619,8 @@ namespace mobile.server {
                 }
                 if(field == 3) {
                     if(obj == null) ProtoReader.NoteObject(obj = new EntityMessage(),reader);
-                    var current = obj.method;
                     var token = ProtoReader.StartSubItem(reader);
-                    var method = Read(current,reader);
+                    var method = Read(obj.method,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(method != null) obj.method = method;
                     continue;
@@ -638,14 +634,12 @@ namespace mobile.server {
                 if(field == 5) {
                     if(obj == null) ProtoReader.NoteObject(obj = new EntityMessage(),reader);
                     // A present field is always an explicit value, and the last occurrence wins.
-                    var reliable = reader.ReadBoolean();
-                    obj.reliable = reliable;
+                    obj.reliable = reader.ReadBoolean();
                     continue;
                 }
                 if(field == 6) {
                     if(obj == null) ProtoReader.NoteObject(obj = new EntityMessage(),reader);
-                    var localid = reader.ReadInt32();
-                    obj.localid = localid;
+                    obj.localid = reader.ReadInt32();
                     continue;
                 }
                 if(obj == null) ProtoReader.NoteObject(obj = new EntityMessage(),reader);
@@ -691,9 +685,8 @@ namespace mobile.server {
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new FilterMessage(),reader);
-                    var current = obj.method;
                     var token = ProtoReader.StartSubItem(reader);
-                    var method = Read(current,reader);
+                    var method = Read(obj.method,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(method != null) obj.method = method;
                     continue;
@@ -742,8 +735,7 @@ namespace mobile.server {
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new FilterObj(),reader);
-                    var index = reader.ReadInt32();
-                    obj.index = index;
+                    obj.index = reader.ReadInt32();
                     continue;
                 }
                 if(obj == null) ProtoReader.NoteObject(obj = new FilterObj(),reader);
@@ -790,8 +782,7 @@ namespace mobile.server {
             if(idlist != null) {
                 // Repeated bytes are written unpacked: every element carries its own field-3
                 // header byte 0x1A (3 << 3 | 2), so an empty list puts nothing on the wire.
-                IList<byte[]> ids = idlist;
-                foreach(var id in ids) {
+                foreach(var id in idlist) {
                     ProtoWriter.WriteFieldHeader(3,WireType.String,writer);
                     ProtoWriter.WriteBytes(id,writer);
                 }
@@ -827,9 +818,8 @@ namespace mobile.server {
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new FilterRule(),reader);
-                    var current = obj.filter;
                     var token = ProtoReader.StartSubItem(reader);
-                    var filter = Read(current,reader);
+                    var filter = Read(obj.filter,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(filter != null) obj.filter = filter;
                     continue;
@@ -998,9 +988,8 @@ namespace mobile.server {
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new GlobalEntityMessage(),reader);
-                    var current = obj.method;
                     var token = ProtoReader.StartSubItem(reader);
-                    var method = Read(current,reader);
+                    var method = Read(obj.method,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(method != null) obj.method = method;
                     continue;
@@ -1013,8 +1002,7 @@ namespace mobile.server {
                 }
                 if(field == 4) {
                     if(obj == null) ProtoReader.NoteObject(obj = new GlobalEntityMessage(),reader);
-                    var reliable = reader.ReadBoolean();
-                    obj.reliable = reliable;
+                    obj.reliable = reader.ReadBoolean();
                     continue;
                 }
                 if(obj == null) ProtoReader.NoteObject(obj = new GlobalEntityMessage(),reader);
@@ -1060,8 +1048,7 @@ namespace mobile.server {
                     // told before ReadInt32 runs. Without the hint, a stored 1 would come back as
                     // 1 instead of -1.
                     reader.Hint(WireType.SignedVariant);
-                    var index = reader.ReadInt32();
-                    obj.index = index;
+                    obj.index = reader.ReadInt32();
                     continue;
                 }
                 if(obj == null) ProtoReader.NoteObject(obj = new Md5OrIndex(),reader);
@@ -1217,8 +1204,7 @@ namespace mobile.server {
                 }
                 if(field == 3) {
                     if(obj == null) ProtoReader.NoteObject(obj = new RouteData(),reader);
-                    var intid = reader.ReadInt32();
-                    obj.intid = intid;
+                    obj.intid = reader.ReadInt32();
                     continue;
                 }
                 if(obj == null) ProtoReader.NoteObject(obj = new RouteData(),reader);
@@ -1313,11 +1299,10 @@ namespace mobile.server {
                 ProtoWriter.WriteFieldHeader(1,WireType.String,writer);
                 ProtoWriter.WriteBytes(ip,writer);
             }
-            var port = obj.port;
             ProtoWriter.WriteFieldHeader(2,WireType.Variant,writer);
             // port goes out even at 0. For example, 8080 becomes header 0x10 followed by 0x90
             // 0x3F.
-            ProtoWriter.WriteInt32(port,writer);
+            ProtoWriter.WriteInt32(obj.port,writer);
             var sid = obj.sid;
             if(sid != 0) {
                 ProtoWriter.WriteFieldHeader(3,WireType.Variant,writer);
@@ -1355,26 +1340,22 @@ namespace mobile.server {
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServerInfo(),reader);
-                    var port = reader.ReadInt32();
-                    obj.port = port;
+                    obj.port = reader.ReadInt32();
                     continue;
                 }
                 if(field == 3) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServerInfo(),reader);
-                    var sid = reader.ReadInt32();
-                    obj.sid = sid;
+                    obj.sid = reader.ReadInt32();
                     continue;
                 }
                 if(field == 4) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServerInfo(),reader);
-                    var banclient = reader.ReadBoolean();
-                    obj.banclient = banclient;
+                    obj.banclient = reader.ReadBoolean();
                     continue;
                 }
                 if(field == 5) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServerInfo(),reader);
-                    var svrtype = reader.ReadInt32();
-                    obj.svrtype = svrtype;
+                    obj.svrtype = reader.ReadInt32();
                     continue;
                 }
                 if(field == 6) {
@@ -1456,8 +1437,7 @@ namespace mobile.server {
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceId(),reader);
-                    var serviceSubid = reader.ReadInt32();
-                    obj.service_subid = serviceSubid;
+                    obj.service_subid = reader.ReadInt32();
                     continue;
                 }
                 if(field == 3) {
@@ -1515,32 +1495,28 @@ namespace mobile.server {
             while((field = reader.ReadFieldHeader()) > 0) {
                 if(field == 1) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceInfo(),reader);
-                    var current = obj.entity_info;
                     var token = ProtoReader.StartSubItem(reader);
-                    var entityInfo = Read(current,reader);
+                    var entityInfo = Read(obj.entity_info,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(entityInfo != null) obj.entity_info = entityInfo;
                     continue;
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceInfo(),reader);
-                    var current = obj.service_id;
                     var token = ProtoReader.StartSubItem(reader);
-                    var serviceId = Read(current,reader);
+                    var serviceId = Read(obj.service_id,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(serviceId != null) obj.service_id = serviceId;
                     continue;
                 }
                 if(field == 3) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceInfo(),reader);
-                    var forwardType = reader.ReadInt32();
-                    obj.forward_type = forwardType;
+                    obj.forward_type = reader.ReadInt32();
                     continue;
                 }
                 if(field == 4) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceInfo(),reader);
-                    var layoutType = reader.ReadInt32();
-                    obj.layout_type = layoutType;
+                    obj.layout_type = reader.ReadInt32();
                     continue;
                 }
                 if(obj == null) ProtoReader.NoteObject(obj = new ServiceInfo(),reader);
@@ -1660,18 +1636,16 @@ namespace mobile.server {
             while((field = reader.ReadFieldHeader()) > 0) {
                 if(field == 1) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceMailbox(),reader);
-                    var current = obj.entitymb;
                     var token = ProtoReader.StartSubItem(reader);
-                    var entitymb = Read(current,reader);
+                    var entitymb = Read(obj.entitymb,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(entitymb != null) obj.entitymb = entitymb;
                     continue;
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceMailbox(),reader);
-                    var current = obj.service_id;
                     var token = ProtoReader.StartSubItem(reader);
-                    var serviceId = Read(current,reader);
+                    var serviceId = Read(obj.service_id,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(serviceId != null) obj.service_id = serviceId;
                     continue;
@@ -1715,26 +1689,23 @@ namespace mobile.server {
             while((field = reader.ReadFieldHeader()) > 0) {
                 if(field == 1) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceMessage(),reader);
-                    var current = obj.entity_msg;
                     var token = ProtoReader.StartSubItem(reader);
-                    var entityMsg = Read(current,reader);
+                    var entityMsg = Read(obj.entity_msg,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(entityMsg != null) obj.entity_msg = entityMsg;
                     continue;
                 }
                 if(field == 2) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceMessage(),reader);
-                    var current = obj.service_id;
                     var token = ProtoReader.StartSubItem(reader);
-                    var serviceId = Read(current,reader);
+                    var serviceId = Read(obj.service_id,reader);
                     ProtoReader.EndSubItem(token,reader);
                     if(serviceId != null) obj.service_id = serviceId;
                     continue;
                 }
                 if(field == 3) {
                     if(obj == null) ProtoReader.NoteObject(obj = new ServiceMessage(),reader);
-                    var hashKey = reader.ReadInt32();
-                    obj.hash_key = hashKey;
+                    obj.hash_key = reader.ReadInt32();
                     continue;
                 }
                 if(obj == null) ProtoReader.NoteObject(obj = new ServiceMessage(),reader);
@@ -1760,10 +1731,9 @@ namespace mobile.server {
                 ProtoWriter.WriteFieldHeader(2,WireType.String,writer);
                 ProtoWriter.WriteBytes(sessionKey,writer);
             }
-            var seed = obj.seed;
             ProtoWriter.WriteFieldHeader(3,WireType.Variant,writer);
             // seed goes out even at 0, as a one-byte value. A negative seed takes ten bytes.
-            ProtoWriter.WriteInt64(seed,writer);
+            ProtoWriter.WriteInt64(obj.seed,writer);
             var paddingTail = obj.random_padding_tail;
             if(paddingTail != null) {
                 ProtoWriter.WriteFieldHeader(4,WireType.String,writer);
@@ -1789,8 +1759,7 @@ namespace mobile.server {
                 }
                 if(field == 3) {
                     if(obj == null) ProtoReader.NoteObject(obj = new SessionKey(),reader);
-                    var seed = reader.ReadInt64();
-                    obj.seed = seed;
+                    obj.seed = reader.ReadInt64();
                     continue;
                 }
                 if(field == 4) {
@@ -1811,9 +1780,8 @@ namespace mobile.server {
         /// </summary>
         private static void Write(SessionSeed obj, ProtoWriter writer) {
             if(obj.GetType() != typeof(SessionSeed)) ThrowUnexpectedSubtype(typeof(SessionSeed),obj.GetType());
-            var seed = obj.seed;
             ProtoWriter.WriteFieldHeader(1,WireType.Variant,writer);
-            ProtoWriter.WriteInt64(seed,writer);
+            ProtoWriter.WriteInt64(obj.seed,writer);
             ProtoWriter.AppendExtensionData(obj,writer);
         }
 
@@ -1822,8 +1790,7 @@ namespace mobile.server {
             while((field = reader.ReadFieldHeader()) > 0) {
                 if(field == 1) {
                     if(obj == null) ProtoReader.NoteObject(obj = new SessionSeed(),reader);
-                    var seed = reader.ReadInt64();
-                    obj.seed = seed;
+                    obj.seed = reader.ReadInt64();
                     continue;
                 }
                 if(obj == null) ProtoReader.NoteObject(obj = new SessionSeed(),reader);
