@@ -1477,7 +1477,7 @@ namespace mobile.server {
             // forward_type's default is 2, so 2 is never written. A 0, by contrast, goes out as
             // 0x18 0x00. The value is a plain int here, and the ForwardType member check does not
             // run.
-            if(forwardType != 2) {
+            if(forwardType != (int)ServiceInfo.ForwardType.FT_NOFORWARD) {
                 ProtoWriter.WriteFieldHeader(3,WireType.Variant,writer);
                 ProtoWriter.WriteInt32(forwardType,writer);
             }
