@@ -14,7 +14,7 @@ namespace mobile.server {
         /// so the table never grows. These keys must agree with the case labels in Serialize and
         /// Deserialize, or a value reaches another type's method and the cast throws.
         /// </summary>
-        private static readonly Dictionary<System.Type, int> knownTypes = new Dictionary<System.Type, int>(30);
+        private static readonly Dictionary<Type, int> knownTypes = new Dictionary<Type, int>(30);
 
         private static void Write(ConnectServerReply obj, ProtoWriter writer) {
             // Only the exact message type is handled. A derived instance would lose its extra
@@ -584,7 +584,7 @@ namespace mobile.server {
             // reliable defaults to true, so only false is written: header 0x28 followed by 0x00.
             // When the field is absent, a reader keeps the value the constructor set.
             var reliable = obj.reliable;
-            if(reliable != true) {
+            if(!reliable) {
                 ProtoWriter.WriteFieldHeader(5,WireType.Variant,writer);
                 ProtoWriter.WriteBoolean(reliable,writer);
             }
@@ -970,7 +970,7 @@ namespace mobile.server {
             }
             var reliable = obj.reliable;
             // true is the default, so this writes header 0x20 and 0x00 only for false.
-            if(reliable != true) {
+            if(!reliable) {
                 ProtoWriter.WriteFieldHeader(4,WireType.Variant,writer);
                 ProtoWriter.WriteBoolean(reliable,writer);
             }
@@ -1310,7 +1310,7 @@ namespace mobile.server {
             }
             var banclient = obj.banclient;
             // banclient defaults to false, so only true is written.
-            if(banclient != false) {
+            if(banclient) {
                 ProtoWriter.WriteFieldHeader(4,WireType.Variant,writer);
                 ProtoWriter.WriteBoolean(banclient,writer);
             }
@@ -1819,7 +1819,7 @@ namespace mobile.server {
             return obj;
         }
 
-        protected override int GetKeyImpl(System.Type type) {
+        protected override int GetKeyImpl(Type type) {
             int key;
             // -1 tells the base TypeModel that this model does not handle the type.
             if(knownTypes.TryGetValue(type,out key)) return key;
